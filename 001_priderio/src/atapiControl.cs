@@ -77,6 +77,12 @@ namespace priderio
     private const int CHECK_CONDITION = 0x02;
     private const int UNKNOWN_CONDITION = 0x03;
     private const uint FORMAT_MESSAGE_FROM_SYSTEM = 0x00001000;
+
+    // SendCommandのデータ転送方向
+    public const Byte SCSI_IOCTL_DATA_OUT = 0;         /// ホストからドライブへ
+    public const Byte SCSI_IOCTL_DATA_IN = 1;          /// ドライブからホストへ
+    public const Byte SCSI_IOCTL_DATA_UNSPECIFIED = 2; /// データ転送なし
+
     /// <summary>CreateFile関数　dwDesiredAccess引数。ファイルまたはデバイスへのアクセスの種類を定義</summary>
     private enum DesiredAccess : uint
     {
@@ -282,15 +288,15 @@ namespace priderio
       private const UInt32 FILE_WRITE_ACCESS = 2;    // file & pipe
       public static UInt32 IOCTL_SCSI_PASS_THROUGH = CTL_CODE(
       					FILE_DEVICE_CONTROLLER,
-      					IOCTL_SCSI_BASE + 0x0401,
+      					0x0401,
       					METHOD_BUFFERED,
       					FILE_READ_ACCESS | FILE_WRITE_ACCESS);
       /// <summary>
-      /// The function code here is 4 + 0x405 = 0x409, which gives 0x4D024.
+      /// The function code is 0x405, which gives 0x4D014.
       /// </summary>
       public static UInt32 IOCTL_SCSI_PASS_THROUGH_DIRECT = CTL_CODE(
             				FILE_DEVICE_CONTROLLER,
-            				IOCTL_SCSI_BASE + 0x0405,
+            				0x0405,
             				METHOD_BUFFERED,
             				FILE_READ_ACCESS | FILE_WRITE_ACCESS);
     }
@@ -457,6 +463,66 @@ namespace priderio
       // Replaces the array with the caller's array as is. Its length is not checked here, and
       // later users may expect 65536 bytes.
       set { this.spti.DataBuf = value; }
+    }
+
+    /// <summary>
+    /// Sends Cdb (CDB12GENERIC_LEN bytes) to the drive in the slot set by DriveLetter with
+    /// IOCTL_SCSI_PASS_THROUGH_DIRECT, and fills Status and the result properties.
+    /// </summary>
+    /// <param name="dataIn">SCSI_IOCTL_DATA_OUT, SCSI_IOCTL_DATA_IN or SCSI_IOCTL_DATA_UNSPECIFIED</param>
+    /// <param name="transferLength">転送するバイト数（SECTOR_DEFAULT以下）。DATA_OUTではDataBufの先頭から送る</param>
+    /// <returns>Status is GOOD_CONDITION</returns>
+    public unsafe bool SendCommand(Byte dataIn, int transferLength)
+    {
+      lock (syncObject) {
+        this.spti.Zero();
+
+        SCSI_PASS_THROUGH_WITH_BUFFERS sptwb = new SCSI_PASS_THROUGH_WITH_BUFFERS();
+        sptwb.Init();
+        sptwb.spt.Length = (UInt16)sizeof(SCSI_PASS_THROUGH_DIRECT);
+        sptwb.spt.CdbLength = CDB12GENERIC_LEN;
+        sptwb.spt.SenseInfoLength = SENSE_BUF_LEN;
+        sptwb.spt.DataIn = dataIn;
+        sptwb.spt.DataTransferLength = transferLength;
+        sptwb.spt.TimeOutValue = CMD_TIMEOUT;
+        sptwb.spt.DataBuffer = (nint)sptwb.ucDataBuf;
+        sptwb.spt.SenseInfoOffset = (UInt32)((Byte*)sptwb.ucSenseBuf - (Byte*)&sptwb);
+        for (int i = 0; i < CDB12GENERIC_LEN; i++) {
+          sptwb.spt.Cdb[i] = this.spti.Cdb[i];
+        }
+        if (dataIn == SCSI_IOCTL_DATA_OUT) {
+          Marshal.Copy(this.spti.DataBuf, 0, sptwb.spt.DataBuffer, transferLength);
+        }
+
+        uint length = (uint)sizeof(SCSI_PASS_THROUGH_WITH_BUFFERS);
+        uint returned = 0;
+        if (DeviceIoControl(fileHandle[this.spti.DriveLetter], FSConstants.IOCTL_SCSI_PASS_THROUGH_DIRECT,
+          (nint)(&sptwb), length, (nint)(&sptwb), length, ref returned, IntPtr.Zero) == false) {
+          // The error is taken before any other call can overwrite it.
+          this.spti.ErrorCode = Marshal.GetLastWin32Error();
+          this.spti.Status = ERROR_CONDITION;
+          System.Text.StringBuilder message = new System.Text.StringBuilder(STRING_BUF_LEN);
+          FormatMessage(FORMAT_MESSAGE_FROM_SYSTEM, IntPtr.Zero, (UInt32)this.spti.ErrorCode, 0, message, STRING_BUF_LEN, IntPtr.Zero);
+          this.spti.ErrorName = message.ToString();
+        }
+        else if (sptwb.spt.ScsiStatus == CHECK_CONDITION) {
+          this.spti.Status = CHECK_CONDITION;
+          Marshal.Copy((nint)sptwb.ucSenseBuf, this.spti.SenseBuf, 0, SENSE_BUF_LEN);
+          this.spti.SenseKey = (Byte)(this.spti.SenseBuf[2] & 0x0F);
+          this.spti.SenseASC = this.spti.SenseBuf[12];
+          this.spti.SenseASCQ = this.spti.SenseBuf[13];
+        }
+        else if (sptwb.spt.ScsiStatus == GOOD_CONDITION) {
+          this.spti.Status = GOOD_CONDITION;
+          this.spti.TransByte = sptwb.spt.DataTransferLength;
+          if (dataIn == SCSI_IOCTL_DATA_IN) {
+            Marshal.Copy(sptwb.spt.DataBuffer, this.spti.DataBuf, 0, this.spti.TransByte);
+          }
+        }
+        // Any other SCSI status leaves UNKNOWN_CONDITION from Zero().
+
+        return this.spti.Status == GOOD_CONDITION;
+      }
     }
 
     /// <summary>syncObject</summary>
