@@ -545,6 +545,9 @@ namespace ResidentApplication
 				{
 				}
 
+				// The drive is clean when nothing was found, before the date line is added.
+				bool clean = sb.Length == 0;
+
 				// The timestamp is written without zero padding, as in "2024/3/5 9:07:03" shown as
 				// "2024/3/5 9:7:3".
 				timeLog = DateTime.Now;
@@ -559,9 +562,7 @@ namespace ResidentApplication
 					_ = MessageBox.Show("ログファイルに記録できませんでした。\r\n処理を継続します。", "WOV SSD Information", MessageBoxButton.OK, MessageBoxImage.Hand);
 				}
 
-				// The date line has already been appended, so sb is never empty here and
-				// refreshUpdate(true, ...) and SECEED_VERIFY are never reached on this path.
-				if (sb.Length == 0)
+				if (clean)
 				{
 					try
 					{
@@ -590,7 +591,7 @@ namespace ResidentApplication
 				{
 				}
 
-				if (sb.Length == 0)
+				if (clean)
 				{
 					kbnTemper = (int)KBN_MAINWINDOW.SECEED_VERIFY;
 				}

@@ -680,8 +680,7 @@ namespace ResidentApplication
                         Image = MessageBoxImage.Asterisk
                     };
 
-                    // Every code ExecCopy can return has a message. 0 shows no dialog in the
-                    // display switch below.
+                    // Every code ExecCopy can return has a message.
                     switch (result)
                     {
                         case 0: errstr = "コピーが終わりました。" + "\r\n"; break;
@@ -701,6 +700,10 @@ namespace ResidentApplication
 
                     switch (result)
                     {
+                        case 0:
+                            ml2.TextBlock.Inlines.Add(errstr);
+                            ml2.ShowDialog();
+                            break;
                         case 1:
                         case 5:
                         case 6:
