@@ -6,6 +6,16 @@ namespace priderio.Tests
 {
   public class atapiControlTests
   {
+    /// <summary>Opens the drives as priderio does and sets a CDB with opcode for the drive letter.</summary>
+    private static atapiControl Open(char letter, Byte opcode)
+    {
+      atapiControl atapi = new atapiControl(true);
+      atapi.DriveLetter = StandInDrives.Slot(letter);
+      atapi.Cdb = new Byte[16];
+      atapi.Cdb[0] = opcode;
+      return atapi;
+    }
+
     [Fact]
     public void GetHandle_IsTrueOnlyForAttachedDrives()
     {
@@ -23,10 +33,7 @@ namespace priderio.Tests
     {
       using StandInDrives drives = new StandInDrives();
       drives.Attach('e');
-      using atapiControl atapi = new atapiControl(true);
-      atapi.DriveLetter = StandInDrives.Slot('e');
-      atapi.Cdb = new Byte[16];
-      atapi.Cdb[0] = 0x12;
+      using atapiControl atapi = Open('e', 0x12);
       atapi.Cdb[4] = 36;
 
       Assert.True(atapi.SendCommand(atapiControl.SCSI_IOCTL_DATA_IN, 36));
@@ -40,10 +47,7 @@ namespace priderio.Tests
     {
       using StandInDrives drives = new StandInDrives();
       drives.Attach('e');
-      using atapiControl atapi = new atapiControl(true);
-      atapi.DriveLetter = StandInDrives.Slot('e');
-      atapi.Cdb = new Byte[16];
-      atapi.Cdb[0] = 0x28;
+      using atapiControl atapi = Open('e', 0x28);
 
       Assert.False(atapi.SendCommand(atapiControl.SCSI_IOCTL_DATA_IN, 512));
       Assert.Equal(2, atapi.Status);
@@ -58,10 +62,8 @@ namespace priderio.Tests
     {
       using StandInDrives drives = new StandInDrives();
       drives.Attach('e');
-      using atapiControl atapi = new atapiControl(true);
+      using atapiControl atapi = Open('e', 0x00);
       drives.Detach('e');
-      atapi.DriveLetter = StandInDrives.Slot('e');
-      atapi.Cdb = new Byte[16];
 
       Assert.False(atapi.SendCommand(atapiControl.SCSI_IOCTL_DATA_UNSPECIFIED, 0));
       Assert.Equal(1, atapi.Status);
