@@ -137,25 +137,21 @@ int DeviceIoControl(intptr_t handle, uint32_t code, void *in_buffer, uint32_t in
     sptd->DataTransferLength = len;
     break;
   case 0x3C: /* READ BUFFER */
-    if (!is_record_buffer(sptd->Cdb)) {
-      check_condition(sptd);
-      break;
-    }
-    len = transfer_length(sptd, RECORD_LEN);
-    memcpy(sptd->DataBuffer, drive + INQUIRY_LEN, len);
-    sptd->DataTransferLength = len;
-    break;
   case 0x3B: /* WRITE BUFFER */
     if (!is_record_buffer(sptd->Cdb)) {
       check_condition(sptd);
       break;
     }
     len = transfer_length(sptd, RECORD_LEN);
-    memcpy(drive + INQUIRY_LEN, sptd->DataBuffer, len);
-    if (fseek(file, INQUIRY_LEN, SEEK_SET) != 0 || fwrite(drive + INQUIRY_LEN, 1, RECORD_LEN, file) != RECORD_LEN) {
-      fclose(file);
-      errno = EIO;
-      return 0;
+    if (sptd->Cdb[0] == 0x3C) {
+      memcpy(sptd->DataBuffer, drive + INQUIRY_LEN, len);
+    } else {
+      memcpy(drive + INQUIRY_LEN, sptd->DataBuffer, len);
+      if (fseek(file, INQUIRY_LEN, SEEK_SET) != 0 || fwrite(drive + INQUIRY_LEN, 1, RECORD_LEN, file) != RECORD_LEN) {
+        fclose(file);
+        errno = EIO;
+        return 0;
+      }
     }
     sptd->DataTransferLength = len;
     break;
