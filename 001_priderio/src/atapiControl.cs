@@ -200,10 +200,10 @@ namespace priderio
       public Int32 DataTransferLength;               /// データ転送バッファの大きさ（バイト）
       public Int32 TimeOutValue;   /// タイムアウト値
       /// <summary>
-      /// This is a byte offset from the start of the structure, not a pointer. The DIRECT variant
-      /// holds a real address instead.
+      /// This is a byte offset from the start of the structure, not a pointer, but pointer-sized
+      /// like the native field. The DIRECT variant holds a real address instead.
       /// </summary>
-      public UInt32 DataBufferOffset; /// データ転送バッファへの参照
+      public nuint DataBufferOffset; /// データ転送バッファへの参照
       public UInt32 SenseInfoOffset;          /// センスデータバッファへの参照
       public fixed Byte Cdb[CDB_APL_LEN];              /// コマンドデスクリプタブロック
 
@@ -343,10 +343,9 @@ namespace priderio
 
     private SPTI_BUFFERS spti;
     /// <summary>
-    /// Static, so every atapiControl instance shares one handle table: a new instance overwrites
-    /// the entries, and Dispose on any instance closes handles for all of them.
+    /// Each instance keeps its own handle table, and Dispose closes only the handles it opened.
     /// </summary>
-    private static nint[] fileHandle = new nint[SEARCH_DRIVE];
+    private nint[] fileHandle = new nint[SEARCH_DRIVE];
 
     /// <summary>Disposes an atapiControlContolの各リソースを開放する</summary>
     public void Dispose()
@@ -369,9 +368,10 @@ namespace priderio
       if (fileHandle[k] == INVALID_HANDLE_VALUE)
         return false;
 
-      // The slot keeps its old value after closing, so GetHandle still returns true for it
-      // afterwards.
+      // The slot is marked as not open, so GetHandle returns false for it and Dispose doesn't
+      // close it again.
       CloseHandle(fileHandle[k]);//CDドライブのHandleを閉じる
+      fileHandle[k] = INVALID_HANDLE_VALUE;
       return true;
     }
 

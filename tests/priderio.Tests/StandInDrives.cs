@@ -3,7 +3,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 
-// atapiControl's handle table is static and the stand-in reads WOV_DRIVE_DIR: one test at a time.
+// The stand-in reads WOV_DRIVE_DIR, which each test sets: one test at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace priderio.Tests

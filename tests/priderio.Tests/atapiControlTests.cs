@@ -29,6 +29,35 @@ namespace priderio.Tests
     }
 
     [Fact]
+    public void CloseHandle_LeavesTheSlotClosed()
+    {
+      using StandInDrives drives = new StandInDrives();
+      drives.Attach('e');
+      using atapiControl atapi = new atapiControl(true);
+      int e = StandInDrives.Slot('e');
+
+      Assert.True(atapi.CloseHandle(e));
+      Assert.False(atapi.GetHandle(e));
+      Assert.False(atapi.CloseHandle(e));
+    }
+
+    [Fact]
+    public void SecondInstance_LeavesTheFirstInstancesHandles()
+    {
+      using StandInDrives drives = new StandInDrives();
+      drives.Attach('e');
+      using atapiControl first = Open('e', 0x00);
+      drives.Detach('e');
+      using (atapiControl second = new atapiControl(true)) {
+        Assert.False(second.GetHandle(StandInDrives.Slot('e')));
+      }
+      drives.Attach('e');
+
+      Assert.True(first.GetHandle(StandInDrives.Slot('e')));
+      Assert.True(first.SendCommand(atapiControl.SCSI_IOCTL_DATA_UNSPECIFIED, 0));
+    }
+
+    [Fact]
     public void Inquiry_LandsTheProductIdentificationInDataBuf()
     {
       using StandInDrives drives = new StandInDrives();
