@@ -326,8 +326,8 @@ namespace ResidentApplication
 		/// <summary>
 		/// Runs on a worker thread and never touches controls: it reports only through the static
 		/// kbnTemper and addValue, which the one-second timer in SetUserControlTaskVer reads on the
-		/// UI thread. Every exit sets kbnTemper so the timer can restore the controls; the returned
-		/// value is ignored by the caller.
+		/// UI thread. Every exit sets kbnTemper so the timer can restore the controls, and the caller
+		/// sets FAILED when it throws; the returned value is ignored by the caller.
 		/// </summary>
 		public static int ExecTamper(System.Threading.CancellationToken token, string selected_path, priderio.ssdControl ssd)
 		{
@@ -394,7 +394,7 @@ namespace ResidentApplication
 
 						// Each log line is split on '|': field 1 is the path relative to the drive
 						// root and field 2 is the stored hash. A line with fewer than two
-						// separators throws here, outside any try.
+						// separators throws here, and the caller ends the run as FAILED.
 						string[] lineReader = line.Split('|');
 
 						// A logged path that exists as a folder is neither hashed nor reported, so
@@ -785,7 +785,14 @@ namespace ResidentApplication
 			// The task is not awaited; completion is detected only by the timer polling kbnTemper.
 			_ = Task.Run(() =>
 			{
-				_ = ExecTamper(token, drvpath, this.ssd);
+				try
+				{
+					_ = ExecTamper(token, drvpath, this.ssd);
+				}
+				catch
+				{
+					kbnTemper = (int)KBN_MAINWINDOW.FAILED;
+				}
 			});
 		}
 

@@ -349,7 +349,11 @@ namespace ResidentApplication
                             fs = null;
                         }
                         catch
-                        { }
+                        {
+                            // ログを書き切れなかった場合
+                            writeFailFlag = true;
+                            result = 2;
+                        }
 
                         // afterWrite runs even when copying failed, and its failure (5) replaces
                         // an earlier result such as 1 or 2.
@@ -1031,6 +1035,15 @@ namespace ResidentApplication
                 catch (UnauthorizedAccessException ue)
                 {
                     // 管理者権限がないディレクトリの場合
+                    acs.Append(source + "\n");
+                    acsCount++;
+                }
+                catch (Exception)
+                {
+                    // コピー元が消えた、読めないなどの場合はコピーエラーとして止める
+                    errorFilePath = destFile;
+                    flg = false;
+                    break;
                 }
             }
 
@@ -1158,6 +1171,8 @@ namespace ResidentApplication
                     catch (UnauthorizedAccessException ue)
                     {
                         // 管理者権限がないディレクトリの場合
+                        acs.Append(directoryInfo.FullName + "\n");
+                        acsCount++;
                     }
                 }
 
@@ -1211,6 +1226,7 @@ namespace ResidentApplication
                         catch (Exception ef)
                         {
                             writeFailFlag = true;
+                            return false;
                         }
                     }
                 }

@@ -17,6 +17,7 @@ namespace ResidentApplication
             set
             {
                 _d_id = value;
+                this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_id"));
                 this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_value"));
                 this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_description"));
             }
@@ -31,6 +32,7 @@ namespace ResidentApplication
             set
             {
                 _d_value = value;
+                this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_value"));
                 this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_id"));
                 this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_description"));
             }
@@ -44,6 +46,7 @@ namespace ResidentApplication
             set
             {
                 _d_description = value;
+                this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_description"));
                 this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_id"));
                 this.PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs("D_value"));
             }
